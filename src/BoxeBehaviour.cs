@@ -577,10 +577,9 @@ namespace Drarelin
                 MultiplierChange(1.5f);
                 commonActivityUI.barUI.currentGameMult.text = string.Empty + boxeService.ActivityMultiplier;
 
-                // This ratio is taken against maxMultiplierHard, which differs from the (mult - 1)
-                // / (max - 1) ratio used in VerifyTap. The same multiplier can therefore show a
-                // different success level depending on which note type completed the combo step.
-                float currentMultPercent = (float)boxeService.ActivityMultiplier / boxeLD.maxMultiplierHard;
+                // Same (mult - 1) / (max - 1) ratio as in VerifyTap, so a multiplier shows the same
+                // success level whichever note type completed the combo step.
+                float currentMultPercent = (float)(boxeService.ActivityMultiplier - 1f) / (float)(boxeService.maxActivityMultiplier - 1f);
                 boxeUI.ShowSuccessText(currentMultPercent);
             }
 
@@ -915,12 +914,12 @@ namespace Drarelin
                 }
 
                 float randomNoteHeight = UnityEngine.Random.Range(boxeLD.minNoteHeight, boxeLD.maxNoteHeight);
-                // Long and multiplier note heights are snapped to a grid of 170.6-unit steps
-                // starting at 394. The rounding test compares the step count (not its fractional
-                // part) with 85.3, so any height under 85.3 steps is truncated down. For example,
-                // a random height of 700 gives (700 - 394) / 170.6 ≈ 1.79, which truncates to 1
-                // step, so the final height is 394 + 170.6 = 564.6.
-                randomNoteHeight = 394 + (int)((randomNoteHeight - 394) / 170.6f) * (170.6f) + ((((randomNoteHeight - 394) / 170.6f) < 85.3) ? 0 : 170.6f);
+                // Long and multiplier note heights are snapped to the nearest step of a grid of
+                // 170.6-unit steps starting at 394: the remainder past the whole steps rounds up
+                // when it is at least half a step (85.3). For example, a random height of 700
+                // gives (700 - 394) / 170.6 ≈ 1.79 steps, a remainder of 135.4 that rounds up to
+                // 2 steps, so the final height is 394 + 2 * 170.6 = 735.2.
+                randomNoteHeight = 394 + (int)((randomNoteHeight - 394) / 170.6f) * (170.6f) + ((((randomNoteHeight - 394) % 170.6f) < 85.3) ? 0 : 170.6f);
                 SetRectTransformHeight(newNote, randomNoteHeight);
             }
             else
@@ -941,7 +940,7 @@ namespace Drarelin
                 float randomNoteHeight = UnityEngine.Random.Range(boxeLD.minNoteHeight, boxeLD.maxNoteHeight);
                 // This uses the same 394 + n * 170.6 height snap as the long note branch, so
                 // multiplier notes line up on the same height grid.
-                randomNoteHeight = 394 + (int)((randomNoteHeight -394)/170.6f) * (170.6f) + ( (((randomNoteHeight - 394) / 170.6f) < 85.3) ? 0 : 170.6f);
+                randomNoteHeight = 394 + (int)((randomNoteHeight -394)/170.6f) * (170.6f) + ( (((randomNoteHeight - 394) % 170.6f) < 85.3) ? 0 : 170.6f);
 
                 SetRectTransformHeight(newNote, randomNoteHeight);
 

@@ -322,6 +322,7 @@ namespace Drarelin
             // The bundled asset is released once its content is copied into the save.
             Resources.UnloadAsset(staticLocalCache);
             ValidateGameData();
+            InitializeGameData();
             
         }
 
@@ -360,6 +361,20 @@ namespace Drarelin
             {
                 Debug.LogError("[GameDataManager] " + err.Message);
             }
+            InitializeGameData();
+        }
+
+        /// <summary>
+        /// Initializes (translates) every loaded event, once after each load.
+        /// </summary>
+        private void InitializeGameData()
+        {
+            List<GameDataEvent> events = new List<GameDataEvent>(gameData.impactMeasurementQuestions);
+            events.AddRange(gameData.healthSuccesses);
+            events.AddRange(gameData.advices);
+            events.AddRange(gameData.gamesuccesses);
+            events.AddRange(gameData.rdvs);
+            events.ForEach(e => e.Initialize());
         }
         
         private void PreSave()
@@ -382,15 +397,17 @@ namespace Drarelin
 
         public void SyncGameData(System.Action onComplete, System.Action<float> onProgress)
         {
-            // StopAllCoroutines also ends any running ThreadedEval, which then never calls
-            // onComplete and leaves threadedEvalRunning set.
+            // Stops only a sync still running; a running ThreadedEval goes on.
             StopSyncGameData();
             StartCoroutine(GetGameData_C = GetGameData_(onComplete, onProgress));
         }
 
         public void StopSyncGameData()
         {
-            StopAllCoroutines();
+            if (GetGameData_C != null)
+            {
+                StopCoroutine(GetGameData_C);
+            }
         }
 
 
@@ -482,9 +499,9 @@ namespace Drarelin
             bool tsParseSuccess = !string.IsNullOrEmpty(timestampw.text) && long.TryParse(timestampw.text, out ts);
 
             LocSyncResult locSyncResults = new LocSyncResult();
-            // The 5-unit margin makes a server timestamp within 5 of the local one count as newer.
-            // Example: local 1000 gives 995, so server 996 triggers a download and 995 does not.
-            long localSaveTimestamp = save.lastSavedTimestamp - 5;
+            // The 5-unit margin keeps a server timestamp within 5 of the local one from counting as
+            // newer. Example: local 1000 gives 1005, so server 1006 triggers a download and 1005 does not.
+            long localSaveTimestamp = save.lastSavedTimestamp + 5;
             bool timestampValid = false;
             if (!syncForce)
             {

@@ -1,0 +1,10 @@
+namespace Drarelin
+{
+    /// <summary>
+    /// The activities of the map.
+    /// </summary>
+    public enum ActivityName
+    {
+        BOXE
+    }
+}

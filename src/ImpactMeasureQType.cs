@@ -1,0 +1,8 @@
+namespace Drarelin
+{
+    public enum ImpactMeasureQType
+    {
+        SINGLE_CHOICE,
+        SCALE
+    }
+}

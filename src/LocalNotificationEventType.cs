@@ -1,0 +1,6 @@
+public enum LocalNotificationEventType
+{
+    ADVICE,
+    HEALTH_SUCCESS,
+    RDV
+}

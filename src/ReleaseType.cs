@@ -1,0 +1,8 @@
+namespace Drarelin
+{
+    public enum ReleaseType
+    {
+        DEV,
+        RELEASE
+    }
+}

@@ -1,0 +1,13 @@
+namespace Drarelin
+{
+    public enum SchedulerEventType
+    {
+        Advice,
+        HealthSuccess,
+        GameSuccess,
+        Rdv,
+        Story,
+        Tuto,
+        ImpactMeasure
+    }
+}
