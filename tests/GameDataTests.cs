@@ -246,4 +246,15 @@ public class GameDataTests : IDisposable
         Assert.Equal(5, SmokittenThreading.MxparserThread.evalProgress);
         Assert.Contains("Error: [MxparserThread] can't evaluate event 102", log.ToString());
     }
+
+    [Fact]
+    public void SyncStopsOnlyItsOwnCoroutine_EvaluationGoesOn()
+    {
+        Run(Offline);
+        bool done = false;
+        GameDataManager.instance.ThreadedGameDataEval(Data.advices, () => done = true);
+        Sync();
+        Frames(() => done);
+        Assert.True(Data.advices[0].conditionResult);
+    }
 }

@@ -119,6 +119,8 @@ namespace Host
             punchingBall.cat = Obj("Cat", ball.transform);
             punchingBall.cat.AddComponent<Animator>();
             punchingBall.cat.SetActive(false);
+            punchingBall.availableActivityGameObject = Obj("AvailableSign", ball.transform);
+            punchingBall.disabledActivityGameObject = Obj("LockedSign", ball.transform);
             punchingBallBox = Obj("PunchingBallBox", ball.transform);
             BoxCollider box = punchingBallBox.AddComponent<BoxCollider>();
             box.center = new Vector3(0, 1.5f, 0);
