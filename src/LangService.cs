@@ -31,7 +31,16 @@ namespace Drarelin
         public LangService()
         {
             instance = this;
-            terms = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(Resources.Load<TextAsset>("Localization").text);
+            LocalSaveFile synced = SyncedSource();
+            terms = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(synced.LoadFromFile() ? synced.content : Resources.Load<TextAsset>("Localization").text);
+        }
+
+        /// <summary>
+        /// The last synced source, kept in the save folder so its terms outlive the session.
+        /// </summary>
+        private LocalSaveFile SyncedSource()
+        {
+            return new LocalSaveFile(SaveManager.saveGameFolder, "localization", SaveManager.ENCRYPT);
         }
 
         /// <summary>
@@ -89,6 +98,9 @@ namespace Drarelin
                 try
                 {
                     terms = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(www.text);
+                    LocalSaveFile synced = SyncedSource();
+                    synced.content = www.text;
+                    synced.WriteToFile();
                 }
                 catch (System.Exception err)
                 {

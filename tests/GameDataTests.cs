@@ -133,6 +133,10 @@ public class GameDataTests : IDisposable
         Assert.Equal(1719800000, save.lastSavedTimestamp);
         Assert.Equal(GameDataManager.requiredLocalSaveVersion, save.version);
         Assert.Equal(3, JsonConvert.DeserializeObject<GameData>(save.content).advices.Count);
+
+        // The synced terms outlive the session, as the data that needs them does.
+        Run(Offline);
+        Assert.Equal("Breathe deeply", Data.advices[2].title);
     }
 
     [Fact]
