@@ -8,14 +8,13 @@ using System.Threading.Tasks;
 namespace UnityEngine;
 
 /// <summary>Yielded from a coroutine, it runs as a nested routine that waits until isDone.</summary>
-public class WWW : IEnumerator, IDisposable
+public class WWW : IEnumerator
 {
     static readonly HttpClient client = new HttpClient();
     volatile bool done;
     volatile float _progress;
     public string url { get; }
     public string text { get; private set; } = "";
-    public byte[] bytes { get; private set; } = new byte[0];
     /// <summary>null on success; the message or the HTTP status on failure.</summary>
     public string error { get; private set; }
     public bool isDone => done;
@@ -37,16 +36,15 @@ public class WWW : IEnumerator, IDisposable
             Uri uri = new Uri(url);
             if (uri.IsFile)
             {
-                bytes = await File.ReadAllBytesAsync(uri.LocalPath);
+                text = await File.ReadAllTextAsync(uri.LocalPath);
             }
             else
             {
                 using HttpResponseMessage r = await client.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead);
                 _progress = 0.5f;
-                bytes = await r.Content.ReadAsByteArrayAsync();
+                text = await r.Content.ReadAsStringAsync();
                 if (!r.IsSuccessStatusCode) error = (int)r.StatusCode + " " + r.ReasonPhrase;
             }
-            text = System.Text.Encoding.UTF8.GetString(bytes).TrimStart((char)0xFEFF);
         }
         catch (Exception e)
         {
@@ -54,6 +52,4 @@ public class WWW : IEnumerator, IDisposable
         }
         done = true;
     }
-
-    public void Dispose() { }
 }
