@@ -86,7 +86,7 @@ namespace Drarelin
                 MeshFilter mf = smr.GetComponent<MeshFilter>();
                 if (mf != null)
                 {
-                    localBounds.Encapsulate(mf.mesh.bounds);
+                    localBounds.Encapsulate(mf.sharedMesh.bounds);
                 }
                 // Shared materials are edited, so all renderers using them change together.
                 materials.Add(smr.sharedMaterial);
@@ -103,7 +103,7 @@ namespace Drarelin
                 MeshFilter mf = smr.GetComponent<MeshFilter>();
                 if (mf != null)
                 {
-                    localBounds.Encapsulate(mf.mesh.bounds);
+                    localBounds.Encapsulate(mf.sharedMesh.bounds);
                 }
                 materials.Add(smr.sharedMaterial);
             }
@@ -150,17 +150,27 @@ namespace Drarelin
             _isAvailable = value;
 
             // When only one of the two objects is set, the missing one is logged in Awake and
-            // throws here.
+            // skipped here.
             if (SwitchGameObjectOnAvailabilityChange)
             {
-                availableActivityGameObject.gameObject.SetActive(_isAvailable);
-                disabledActivityGameObject.gameObject.SetActive(!_isAvailable);
+                if (availableActivityGameObject != null)
+                {
+                    availableActivityGameObject.gameObject.SetActive(_isAvailable);
+                }
+                if (disabledActivityGameObject != null)
+                {
+                    disabledActivityGameObject.gameObject.SetActive(!_isAvailable);
+                }
             }
         }
 
         public virtual void OnDestroy()
         {
-            allActivityObjects.Remove(activityName);   
+            // An object whose Add failed leaves the registered one in place.
+            if (allActivityObjects.TryGetValue(activityName, out BaseActivityObject registered) && registered == this)
+            {
+                allActivityObjects.Remove(activityName);
+            }
         }
         #endregion Functions
     }

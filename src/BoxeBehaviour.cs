@@ -151,10 +151,10 @@ namespace Drarelin
         protected override void OnTouchUp(Gesture gesture)
         {
             base.OnTouchUp(gesture);
-            // The long note test reads only notesList[0]. A pressure of 0 is treated like a left
-            // release. The outer condition groups the left test and the right test with || so that
-            // either one triggers the release burst.
-            if ((gesture.pressure == 0f || gesture.position.x <= Screen.width / 2) && (notesList[0].name.Contains("long") && notesList[0].name.Contains("Left")) || (gesture.position.x > Screen.width / 2 && notesList[0].name.Contains("long") && notesList[0].name.Contains("Right")))
+            // The long note test reads only notesList[0], and only when a note is on screen. A
+            // pressure of 0 is treated like a left release. The outer condition groups the left test
+            // and the right test with || so that either one triggers the release burst.
+            if (notesList.Count > 0 && ((gesture.pressure == 0f || gesture.position.x <= Screen.width / 2) && (notesList[0].name.Contains("long") && notesList[0].name.Contains("Left")) || (gesture.position.x > Screen.width / 2 && notesList[0].name.Contains("long") && notesList[0].name.Contains("Right"))))
             {
                 if ((gesture.pressure == 0f || gesture.position.x <= Screen.width / 2) && notesList[0].name.Contains("long") && notesList[0].name.Contains("Left"))
                 {
@@ -337,8 +337,8 @@ namespace Drarelin
 
                             if (!notesList[0].name.Contains("berserk"))
                             {
-                                verifiedNote(0);
                                 SetBoxeNoteManagerHasBeenClicked(0, true);
+                                verifiedNote(0);
                             }
                             else
                             {
@@ -359,9 +359,10 @@ namespace Drarelin
                     else if (notesList.Count > 1)
                     {
                         // For other note types, a both-sides tap needs a left match and a right
-                        // match among the first two notes. typeDone stays NONE here, so no sound
-                        // plays.
-                        hasHitNote = (VerifyTap(0, 0) || VerifyTap(0, 1)) && (VerifyTap(1, 0) || VerifyTap(1, 1));
+                        // match among the first two notes; a left hit removes its note, so the right
+                        // check reads a second note only if one is left. typeDone stays NONE here,
+                        // so no sound plays.
+                        hasHitNote = (VerifyTap(0, 0) || VerifyTap(0, 1)) && (VerifyTap(1, 0) || (notesList.Count > 1 && VerifyTap(1, 1)));
                     }
                     else
                     {
@@ -465,6 +466,7 @@ namespace Drarelin
                                     gainsList.Add(boxeService.manualGain);
                                     gainsTimeList.Add(Time.fixedTime);
                                     coinsGetLastSec += boxeService.manualGain;
+                                    SetBoxeNoteManagerHasBeenClicked(noteIndex, true);
                                 }
                                 else
                                 {
@@ -479,9 +481,11 @@ namespace Drarelin
                                 // removingLongTap when it is released.
                                 SetAnimationTrigger("charge");
                                 lastLongTap = Time.fixedTime;
+                                SetBoxeNoteManagerHasBeenClicked(noteIndex, true);
                             }
+                            // A simple note was removed by verifiedNote, so only notes that stay
+                            // are marked as clicked.
                             hitNote = true;
-                            SetBoxeNoteManagerHasBeenClicked(noteIndex, true);
                         }
                     }
 
@@ -516,6 +520,7 @@ namespace Drarelin
                                     gainsList.Add(boxeService.manualGain);
                                     gainsTimeList.Add(Time.fixedTime);
                                     coinsGetLastSec += boxeService.manualGain;
+                                    SetBoxeNoteManagerHasBeenClicked(noteIndex, true);
                                 }
                                 else
                                 {
@@ -528,9 +533,9 @@ namespace Drarelin
                                 SetAnimationTrigger("charge");
                                 DoSound(FrappeType.CHARGE);
                                 lastLongTap = Time.fixedTime;
+                                SetBoxeNoteManagerHasBeenClicked(noteIndex, true);
                             }
                             hitNote = true;
-                            SetBoxeNoteManagerHasBeenClicked(noteIndex, true);
                         }
                     }
                 }
@@ -862,7 +867,7 @@ namespace Drarelin
             // example, with probaS 40, probaD 30, probaL 20 and probaM 10, the simple threshold
             // becomes 40 + 10 = 50.
             int probaS = boxeLD.probaS + (anyNoteCanBeCreated == false ? boxeLD.probaD / 3 : 0);
-            int probaL = boxeLD.probaS + boxeLD.probaL + (anyNoteCanBeCreated == false ? boxeLD.probaD * 2 / 3 : 0);
+            int probaL = boxeLD.probaS + boxeLD.probaL + (anyNoteCanBeCreated == false ? boxeLD.probaD * 2 / 3 : boxeLD.probaD);
             int probaM = boxeLD.probaS + boxeLD.probaL + boxeLD.probaM + (anyNoteCanBeCreated == false ? boxeLD.probaD : 0);
 
             //detecting if we can have a berserk note (not out of screen)

@@ -110,10 +110,11 @@ namespace Drarelin
             save = new LocalSaveFile(savefolder, gameDataCacheFileName, SaveManager.ENCRYPT);
 
             // A readable save file takes priority; the bundled static cache is used only when no
-            // save could be loaded.
+            // save could be loaded. Either way an outdated save version forces the next sync.
             if (save.LoadFromFile())
             {
                 PostLoad();
+                ValidateGameData();
             }
             else
             {
@@ -151,12 +152,13 @@ namespace Drarelin
                 yield break;
             }
 
+            // Set before waiting, so a request arriving meanwhile is rejected.
+            threadedEvalRunning = true;
+
             // Waits for any evaluation still running on the parser thread before clearing its
             // expressions.
             while (MxparserThread.EvaluationDone == 0)
                 yield return null;
-
-            threadedEvalRunning = true;
 
             MxparserThread.Instance.ClearExpressions();
             // Condition arguments are refreshed before each event reads its argument values, so
@@ -435,7 +437,7 @@ namespace Drarelin
 
         /// <summary>
         /// Downloads game data only when the server timestamp is newer than the local one or a sync
-        /// is forced; every exit except the write failure goes through BreakAction.
+        /// is forced; every exit goes through BreakAction.
         /// </summary>
         private IEnumerator GetGameData_(System.Action onComplete, System.Action<float> onProgress)
         {
@@ -531,8 +533,6 @@ namespace Drarelin
             {
                 Log(" sync force : ");
                 timestampValid = true;
-                // The force flag is used once, so the following sync is timestamp-gated again.
-                syncForce = false;
             }
 
 
@@ -598,6 +598,7 @@ namespace Drarelin
             {
                 Debug.Log("[GameDataManager] received data from '" + getDataWWW.url);
                 long lastSavedTimestamp = save.lastSavedTimestamp;
+                int lastVersion = save.version;
                 // The local timestamp is taken from the server only when it was parsed; otherwise
                 // the old value stays.
                 if (ts > -1 && tsParseSuccess)
@@ -617,12 +618,18 @@ namespace Drarelin
                 if (res.result)
                 {
                     PostLoad();
+                    // The force flag is used once the data is saved, so the following sync is
+                    // timestamp-gated again; a failed forced sync stays forced.
+                    syncForce = false;
                 }
                 else
                 {
-                    // Rolls back the timestamp so the next sync retries the download; the thrown
-                    // exception ends the coroutine without BreakAction, so autoSave stays false.
+                    // Rolls back the timestamp and version so the next sync retries the download,
+                    // as autosave now writes the kept data; BreakAction runs before the thrown
+                    // exception ends the coroutine.
                     save.lastSavedTimestamp = lastSavedTimestamp;
+                    save.version = lastVersion;
+                    BreakAction("couldn't write local save file");
                     throw new System.InvalidOperationException("COULDN'T WRITE LOCAL SAVE FILE.");
                 }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Drarelin;
 using HedgehogTeam.EasyTouch;
@@ -146,6 +147,40 @@ public class BoxeTests : IDisposable
     }
 
     [Fact]
+    public void HitsThatEmptyOrShrinkTheListKeepTheTaps()
+    {
+        // A left hit on the only note, then the finger lifted before the next frame spawns one.
+        StartBoxe(1);
+        Place(0, -650, 0);
+        EasyTouch.TouchDown(0, new Vector2(200, 960), null);
+        Assert.Empty(Notes());
+        Assert.Single(boxe.taps);
+        Assert.True(scene.game.audioManager.isPlaying(SoundName.FRAPPE_1));
+        EasyTouch.TouchUp(0, new Vector2(200, 960));
+        Assert.Empty(boxe.taps);
+
+        // Both sides on a double note alone on screen.
+        StartBoxe(1);
+        Place(2, -650, 0);
+        EasyTouch.TouchDown(0, new Vector2(200, 960), null);
+        EasyTouch.TouchDown(1, new Vector2(880, 960), null);
+        Assert.Equal(2, service.coins);
+        Assert.Equal(2, boxe.taps.Count);
+        Assert.True(scene.game.audioManager.isPlaying(SoundName.FRAPPE_3));
+
+        // Both sides where the left check takes the front note and leaves one left note.
+        StartBoxe(1);
+        Place(0, -650, 0);
+        GameObject next = Place(6, 600, 1);
+        EasyTouch.TouchDown(0, new Vector2(880, 960), null);
+        EasyTouch.TouchDown(1, new Vector2(200, 960), null);
+        Assert.Equal(1, service.coins);
+        Assert.Equal(2, boxe.taps.Count);
+        Assert.Same(next, Notes().Single());
+        Assert.False(next.GetComponent<BoxeNoteManager>().hasBeenClicked);
+    }
+
+    [Fact]
     public void LongNotePaysWhileHeldAndOnRelease()
     {
         StartBoxe(1);
@@ -204,8 +239,9 @@ public class BoxeTests : IDisposable
     public void LongAndMultiplierHeightsSnapToNearestStep()
     {
         StartBoxe(1);
-        // Rolls: 65..84 long notes, 85..99 multiplier notes (LD 50/15/20/15).
-        foreach (int band in new[] { 65, 85 })
+        // Rolls: 65..84 long notes, 85..99 multiplier notes (LD 50/15/20/15); the long rolls are
+        // taken from 70 on, past the long band's end when the double share is left out.
+        foreach (int band in new[] { 70, 85 })
         {
             int seed = 0;
             float height;
@@ -223,7 +259,7 @@ public class BoxeTests : IDisposable
             UnityEngine.Random.InitState(seed);
             PlayerLoop.Frame();
             GameObject note = Notes()[0];
-            Assert.Contains(band == 65 ? "long" : "mult", note.name);
+            Assert.Contains(band == 70 ? "long" : "mult", note.name);
             Assert.Equal(394 + ((int)((height - 394) / 170.6f) + 1) * 170.6f, note.GetComponent<RectTransform>().rect.height, 2);
             Assert.Equal(960f, Bottom(note), 2);
         }

@@ -28,6 +28,7 @@ public class GameDataTests : IDisposable
     {
         Console.SetOut(stdout);
         PlayerLoop.Reset();
+        SmokittenThreading.MxparserThread.EvaluationDone = 1;
     }
 
     /// <summary>A copy of stubs/dataserver with this timestamp.</summary>
@@ -176,6 +177,26 @@ public class GameDataTests : IDisposable
     }
 
     [Fact]
+    public void OutdatedSaveVersionForcesASyncAtTheNextStart()
+    {
+        Run(Offline);
+        Assert.Equal(0, Save().version);
+        Run(Server("1717200000"));
+        Assert.Equal(3, Data.advices.Count);
+        Assert.Equal(GameDataManager.requiredLocalSaveVersion, Save().version);
+    }
+
+    [Fact]
+    public void FailedSaveWritesEndTheSyncAndKeepLocalData()
+    {
+        Directory.CreateDirectory(Path.Combine(SaveManager.saveGameFolder, "gamedatacache.dat"));
+        Run(Server("1719800000"));
+        Assert.Equal(2, Data.advices.Count);
+        Assert.True(GameDataManager.instance.autoSave);
+        Assert.Contains("COULDN'T WRITE LOCAL SAVE FILE", log.ToString());
+    }
+
+    [Fact]
     public void FailedLocalizationSyncKeepsLocalData()
     {
         string server = Server("1719800000");
@@ -259,6 +280,22 @@ public class GameDataTests : IDisposable
         GameDataManager.instance.ThreadedGameDataEval(Data.advices, () => done = true);
         Sync();
         Frames(() => done);
+        Assert.True(Data.advices[0].conditionResult);
+    }
+
+    [Fact]
+    public void RequestsWhileTheParserIsStillBusyRunOneEvaluation()
+    {
+        Run(Offline);
+        // An earlier run is still going on the parser thread.
+        SmokittenThreading.MxparserThread.EvaluationDone = 0;
+        int done = 0;
+        GameDataManager.instance.ThreadedGameDataEval(Data.advices, () => done++);
+        GameDataManager.instance.ThreadedGameDataEval(Data.healthSuccesses, () => done++);
+        PlayerLoop.Frame();
+        Assert.Equal(1, done);
+        SmokittenThreading.MxparserThread.EvaluationDone = 1;
+        Frames(() => done == 2);
         Assert.True(Data.advices[0].conditionResult);
     }
 }

@@ -47,7 +47,7 @@ public class Mesh : Object
 
 public class MeshFilter : Component
 {
-    public Mesh mesh;
+    public Mesh sharedMesh;
 }
 
 public class Renderer : Component
