@@ -625,8 +625,8 @@ namespace Drarelin
                 else
                 {
                     // Rolls back the timestamp and version so the next sync retries the download,
-                    // as autosave now writes the kept data; BreakAction runs before the thrown
-                    // exception ends the coroutine.
+                    // as autosave, back on after BreakAction, writes the kept data; BreakAction runs
+                    // before the thrown exception ends the coroutine.
                     save.lastSavedTimestamp = lastSavedTimestamp;
                     save.version = lastVersion;
                     BreakAction("couldn't write local save file");
