@@ -456,7 +456,7 @@ namespace Drarelin
                                             boxeService.ActivityMultiplier++;
                                             MultiplierChange(1.5f);
                                             commonActivityUI.barUI.currentGameMult.text = string.Empty + boxeService.ActivityMultiplier;
-                                            float currentMultPercent = (float)(boxeService.ActivityMultiplier - 1f) / (float)(boxeService.maxActivityMultiplier - 1f);
+                                            float currentMultPercent = (boxeService.ActivityMultiplier - 1f) / (boxeService.maxActivityMultiplier - 1f);
                                             boxeUI.ShowSuccessText(currentMultPercent);
                                         }
 
@@ -584,7 +584,7 @@ namespace Drarelin
 
                 // Same (mult - 1) / (max - 1) ratio as in VerifyTap, so a multiplier shows the same
                 // success level whichever note type completed the combo step.
-                float currentMultPercent = (float)(boxeService.ActivityMultiplier - 1f) / (float)(boxeService.maxActivityMultiplier - 1f);
+                float currentMultPercent = (boxeService.ActivityMultiplier - 1f) / (boxeService.maxActivityMultiplier - 1f);
                 boxeUI.ShowSuccessText(currentMultPercent);
             }
 
