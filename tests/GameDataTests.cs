@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Game data jobs run from the start: GameController on a fresh save folder, the data server's
+/// The game data from the start: GameController on a fresh save folder, the data server's
 /// stand-in copied to a temp folder and reached through file:// URLs.
 /// </summary>
 public class GameDataTests : IDisposable
@@ -95,7 +95,7 @@ public class GameDataTests : IDisposable
     string Offline => Path.Combine(root, "offline");
 
     [Fact]
-    public void Job1_FirstRunLoadsBundledCacheTranslated_LaterRunLoadsSaveAndProfile()
+    public void FirstRunLoadsBundledCacheTranslated_LaterRunLoadsSaveAndProfile()
     {
         int ready = 0;
         GameController game = Run(Offline, null, g => g.OnProfileReady.AddEventListener(() => ready++, 0));
@@ -124,7 +124,7 @@ public class GameDataTests : IDisposable
     }
 
     [Fact]
-    public void Job2_SyncDownloadsNewerDataAndLocalization_WritesSave_DispatchesOnLoaded()
+    public void SyncDownloadsNewerDataAndLocalization_WritesSave_DispatchesOnLoaded()
     {
         int loaded = 0;
         Run(Server("1719800000"), null, g => GameDataManager.instance.OnLoaded.AddEventListener(() => loaded++, 0));
@@ -218,7 +218,7 @@ public class GameDataTests : IDisposable
     }
 
     [Fact]
-    public void Job3_LanguageChangeRetranslates_MissingTermGivesKey()
+    public void LanguageChangeRetranslates_MissingTermGivesKey()
     {
         Run(Offline);
         int changes = 0;
@@ -252,7 +252,7 @@ public class GameDataTests : IDisposable
     }
 
     [Fact]
-    public void Job4_EvaluationComputesConditionsWithScheduleArguments()
+    public void EvaluationComputesConditionsWithScheduleArguments()
     {
         LocalSaveFile profile = new LocalSaveFile(SaveManager.saveGameFolder, "profile", false);
         profile.content = DateTime.Now.AddDays(-10).AddMinutes(-1).ToString("o");

@@ -20,7 +20,7 @@ public class HostTests : IDisposable
     }
 
     [Fact]
-    public void CommandsRunEveryJobFromTheStart()
+    public void CommandsRunTheGameFromTheStart()
     {
         PlayerLoop.Reset();
         string server = AppContext.BaseDirectory;
